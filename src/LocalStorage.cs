@@ -1,0 +1,166 @@
+using UnityEngine;
+
+//presonal data and user login and sign up
+public class LocalStorage
+{
+    //save player info
+    public void saveUsers(PlayerModel playerdata)
+    {
+        //save data
+        PlayerPrefs.SetString("ur_id", playerdata.ur_id);
+        PlayerPrefs.SetString("admin_id", playerdata.admin_id);
+        PlayerPrefs.SetString("sadmin_id", playerdata.sadmin_id);
+        PlayerPrefs.SetString("agent_id", playerdata.agent_id);
+        PlayerPrefs.SetString("stockage_id", playerdata.stockage_id);
+        PlayerPrefs.SetString("distributer_id", playerdata.distributer_id);
+        PlayerPrefs.SetString("name", playerdata.name);
+        PlayerPrefs.SetString("role", playerdata.role);
+        PlayerPrefs.SetString("userid", playerdata.userid);
+        PlayerPrefs.SetString("password", playerdata.password);
+        PlayerPrefs.SetString("point", playerdata.point);
+        PlayerPrefs.SetString("comm_balance", playerdata.comm_balance);
+        PlayerPrefs.SetString("comm_per", playerdata.comm_per);
+        PlayerPrefs.SetString("device_name", playerdata.device_name);
+        PlayerPrefs.SetString("regi_date", playerdata.regi_date);
+        PlayerPrefs.SetString("regi_time", playerdata.regi_time);
+        PlayerPrefs.SetString("regi_from", playerdata.regi_from);
+        PlayerPrefs.SetString("user_status", playerdata.user_status);
+        PlayerPrefs.SetString("is_deleted", playerdata.is_deleted);
+        PlayerPrefs.SetString("is_blocked", playerdata.is_blocked);
+
+    }
+    public PlayerModel getUsers()
+    {
+
+        //set all data into a PlayerModel object
+
+        return new PlayerModel()
+        {
+            ur_id = PlayerPrefs.GetString("ur_id"),
+            admin_id = PlayerPrefs.GetString("admin_id"),
+            sadmin_id = PlayerPrefs.GetString("sadmin_id"),
+            agent_id = PlayerPrefs.GetString("agent_id"),
+            stockage_id = PlayerPrefs.GetString("stockage_id"),
+            distributer_id = PlayerPrefs.GetString("distributer_id"),
+            name = PlayerPrefs.GetString("name"),
+            role = PlayerPrefs.GetString("role"),
+            userid = PlayerPrefs.GetString("userid"),
+            password = PlayerPrefs.GetString("password"),
+            point = PlayerPrefs.GetString("point"),
+            comm_balance = PlayerPrefs.GetString("comm_balance"),
+            comm_per = PlayerPrefs.GetString("comm_per"),
+            device_name = PlayerPrefs.GetString("device_name"),
+            regi_date = PlayerPrefs.GetString("regi_date"),
+            regi_time = PlayerPrefs.GetString("regi_time"),
+            regi_from = PlayerPrefs.GetString("regi_from"),
+            user_status = PlayerPrefs.GetString("user_status"),
+            is_deleted = PlayerPrefs.GetString("is_deleted"),
+            is_blocked = PlayerPrefs.GetString("is_blocked")
+        };
+
+    }
+
+
+    public bool isLogged()
+    {
+
+        string ur_id = PlayerPrefs.GetString("ur_id");
+        if (ur_id == null || ur_id == "")
+        {
+            return false;
+        }
+        else
+        {
+            return true;
+        }
+
+    }
+
+    public void logOut()
+    {
+        PlayerPrefs.DeleteAll();
+    }
+
+    public void saveMusic(string music)
+    {
+        PlayerPrefs.SetString("music", music);
+    }
+
+    public bool getMusic()
+    {
+        string music = PlayerPrefs.GetString("music");
+        if (music == null || music == "" || music == "no")
+        {
+            return false;
+        }
+        else
+        {
+            return true;
+        }
+    }
+
+    public void setProfilePic(int picPos)
+    {
+        PlayerPrefs.SetInt("profilepic", picPos);
+    }
+
+    public int getProfilePic()
+    {
+        return PlayerPrefs.GetInt("profilepic");
+    }
+
+    public void saveSound(string sound)
+    {
+        PlayerPrefs.SetString("sound", sound);
+    }
+    public void saveEndDate(string dates)
+    {
+        PlayerPrefs.SetString("endDateBonus", dates);
+    }
+
+    public string getEndDate()
+    {
+        return PlayerPrefs.GetString("endDateBonus");
+    }
+
+    public void saveCollect(int collect)
+    {
+        PlayerPrefs.SetInt("collect", collect);
+    }
+
+    public int getCollectInfo()
+    {
+        return PlayerPrefs.GetInt("collect");
+    }
+
+    public bool getSound()
+    {
+        string music = PlayerPrefs.GetString("sound");
+        if (music == null || music == "" || music == "no")
+        {
+            return false;
+        }
+        else
+        {
+            return true;
+        }
+    }
+
+    public void saveNetMessage(string net)
+    {
+        PlayerPrefs.SetString("net", net);
+    }
+
+    public bool getNetMessage()
+    {
+        string music = PlayerPrefs.GetString("net");
+        if (music == null || music == "" || music == "no")
+        {
+            return false;
+        }
+        else
+        {
+            return true;
+        }
+    }
+}

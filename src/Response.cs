@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Response
+{
+    public string code;
+    public string message;
+    public string extaData;
+}

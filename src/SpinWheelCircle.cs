@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SpinWheelCircle : MonoBehaviour
+{
+    public Animator animator;
+}
