@@ -9,7 +9,8 @@ using Newtonsoft.Json;
 
 public class Variables
 {
-    public string baseUrl = "https://game.example/fga/";
+    public string baseUrl = Environment.GetEnvironmentVariable("GAME_BASE_URL") ?? "https://game.example/fga/";
+    public string socketUrl = Environment.GetEnvironmentVariable("GAME_SOCKET_URL") ?? "https://game.example:3002";
     public string userClient = "WebServiceModule/";
     public string APP_ID = "1";
 
@@ -155,6 +156,10 @@ public class GameSocket : MonoBehaviour
             {
                 GreenChakriManager.gm.logOut(game.message);
             }
+            if (LobbyManager.lbm != null)
+            {
+                LobbyManager.lbm.logOut(game.message);
+            }
         });
 
         io.D.On("chatSend", (ev) =>
@@ -165,7 +170,7 @@ public class GameSocket : MonoBehaviour
         {
         });
 
-        io.Connect("https://game.example:3002");
+        io.Connect(variables.socketUrl);
     }
 
     [Serializable]

@@ -228,7 +228,7 @@ public class LobbyManager : MonoBehaviour
         {
             MonoBehaviour.print("Not Match Here");
             localStorage.logOut();
-            SceneManager.LoadScene("LoginScene");
+            SceneManager.LoadScene("Login");
         }
         else
         {
