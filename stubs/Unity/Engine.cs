@@ -166,7 +166,11 @@ namespace UnityEngine
         public bool enabled
         {
             get => playing;
-            set { playing = value; Engine.Show(name + (value ? ": animation playing" : ": animation stopped")); }
+            set
+            {
+                if (playing != value) Engine.Show(name + (value ? ": animation playing" : ": animation stopped"));
+                playing = value;
+            }
         }
     }
 

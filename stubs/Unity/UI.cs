@@ -101,6 +101,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var sending = Send();
+            Engine.requests.RemoveAll(request => request.IsCompleted);
             Engine.requests.Add(sending);
             return new UnityWebRequestAsyncOperation { sending = sending };
         }
