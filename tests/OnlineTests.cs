@@ -85,7 +85,7 @@ public class OnlineTests
         RunFor(1);
         Assert.Equal(scene, Engine.activeScene);
         other.D.Emit("NewLogin", NewLogin("another-device"));
-        RunUntil(() => Engine.activeScene == "Login");
+        RunUntil(() => Engine.activeScene == "Login", 2);
         Assert.False(new LocalStorage().isLogged());
     }
 
