@@ -174,6 +174,7 @@ public class LobbyManager : MonoBehaviour
         MonoBehaviour.print("First time Call:- "+status);
         MonoBehaviour.print("First time Call For:- " + mess);
         PlayerModel userModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id",userModel.ur_id);
         wWWForm.AddField("device_name","Android");
         wWWForm.AddField("user_status", status);
@@ -183,12 +184,14 @@ public class LobbyManager : MonoBehaviour
         {
             print(w.error);
         }
+        w.Dispose();
     }
 
     IEnumerator getUserInfo()
     {
         PlayerModel userModels = localStorage.getUsers();
 
+            wWWForm = new WWWForm();
             wWWForm.AddField("userid", userModels.userid);
             UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
             yield return w.SendWebRequest();
@@ -196,13 +199,14 @@ public class LobbyManager : MonoBehaviour
             {
                 print(w.error);
             }
-            else
+            else if (localStorage.isLogged())
             {
                 PlayerModel userModel = JsonUtility.FromJson<PlayerModel>(w.downloadHandler.text);
                 localStorage.saveUsers(userModel);
                 point = int.Parse(userModel.point);
                 balanceText.text = point.ToString();
             }
+            w.Dispose();
     }
 
     void OnApplicationQuit()
@@ -212,7 +216,7 @@ public class LobbyManager : MonoBehaviour
 
     void OnApplicationPause(bool pauseStatus)
     {
-        StartCoroutine(userInfoUpdate("0", "Application Pause"));
+        StartCoroutine(userInfoUpdate(pauseStatus ? "0" : "1", "Application Pause"));
     }
 
 
@@ -267,6 +271,7 @@ public class LobbyManager : MonoBehaviour
     IEnumerator checkUserExist()
     {
         PlayerModel userModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userModel.userid);
         wWWForm.AddField("device_id", SystemInfo.deviceUniqueIdentifier);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkUserLoginInfo/", wWWForm);
@@ -283,6 +288,7 @@ public class LobbyManager : MonoBehaviour
                 SceneManager.LoadScene("Login");
             }
         }
+        w.Dispose();
 
     }
 }

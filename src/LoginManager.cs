@@ -100,6 +100,7 @@ public class LoginManager : MonoBehaviour
 
     IEnumerator userAuthenticate()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userid.text);
          wWWForm.AddField("password", password.text);
         wWWForm.AddField("device_id", SystemInfo.deviceUniqueIdentifier);
@@ -108,6 +109,7 @@ public class LoginManager : MonoBehaviour
         if (w.error != null)
         {
             print(w.error);
+            message.text = w.error;
         }
         else
         {
@@ -144,6 +146,7 @@ public class LoginManager : MonoBehaviour
 
     IEnumerator getUserInfo()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userid.text);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
@@ -159,6 +162,7 @@ public class LoginManager : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
             SceneManager.LoadScene("Dashboard");
         }
+        w.Dispose();
     }
 
     public void sendEmit(string userid)

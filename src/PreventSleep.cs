@@ -4,8 +4,9 @@ using System.Threading;
 
 public class PreventSleep : MonoBehaviour
 {
-    private bool preventSleep = true;
+    private volatile bool preventSleep = true;
     private Thread sleepPreventionThread;
+    private readonly ManualResetEvent stopRequested = new ManualResetEvent(false);
 
     private void Start()
     {
@@ -16,6 +17,7 @@ public class PreventSleep : MonoBehaviour
     private void OnDestroy()
     {
         preventSleep = false;
+        stopRequested.Set();
         if (sleepPreventionThread != null && sleepPreventionThread.IsAlive)
         {
             sleepPreventionThread.Join();
@@ -26,7 +28,7 @@ public class PreventSleep : MonoBehaviour
     {
         while (preventSleep)
         {
-            Thread.Sleep(30000); // Sleep for 30 seconds
+            if (stopRequested.WaitOne(30000)) break; // Sleep for 30 seconds, or until OnDestroy
             NativeMethods.ResetSleepTimer();
         }
     }

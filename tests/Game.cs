@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -63,6 +65,14 @@ public sealed class Game : IDisposable
     public static string Output => output.ToString();
 
     public static void ClearOutput() => output.GetStringBuilder().Clear();
+
+    // how many fields the form in a script's field wWWForm holds now
+    public static int FormFields(object script)
+    {
+        const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        var form = script.GetType().GetField("wWWForm", any).GetValue(script);
+        return ((ICollection)typeof(WWWForm).GetField("fields", any).GetValue(form)).Count;
+    }
 
     public static string Text(string name) => GameObject.Find(name)?.GetComponent<TMP_Text>()?.text;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
@@ -74,5 +75,11 @@ public class OfflineTests
     {
         RunUntil(() => game.sinceBoot.Elapsed.TotalSeconds > 31, 40);
         Assert.Equal(0x80000002u, SetThreadExecutionState(0));
+        var sleeper = new GameObject("sleeper");
+        sleeper.AddComponent<PreventSleep>();
+        Engine.Frame();
+        var clock = Stopwatch.StartNew();
+        UnityEngine.Object.Destroy(sleeper);
+        Assert.True(clock.Elapsed.TotalSeconds < 1, "OnDestroy waited for the sleeping thread");
     }
 }

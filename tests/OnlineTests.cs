@@ -52,6 +52,7 @@ public class OnlineTests
             Type("btnOkInvalid");
             Assert.Null(GameObject.Find("invalidPanel"));
         }
+        Assert.Equal(3, FormFields(GameObject.Find("LoginManager").GetComponent<LoginManager>()));
         RunFor(1);
         Assert.Equal("Login", Engine.activeScene);
     }
@@ -60,12 +61,14 @@ public class OnlineTests
     public async Task DashboardReturnsToLoginAfterALoginOnAnotherDevice()
     {
         LogIn();
+        var lobby = LobbyManager.lbm;
         var form = new FormUrlEncodedContent(new Dictionary<string, string>
         {
             ["userid"] = "1001", ["password"] = "pass1001", ["device_id"] = "another-device",
         });
         await new HttpClient().PostAsync($"http://127.0.0.1:{game.port}/fga/WebServiceModule/authenticateUser/", form);
         RunUntil(() => Engine.activeScene == "Login", 10);
+        Assert.Equal(2, FormFields(lobby));
     }
 
     [Theory]
@@ -99,7 +102,6 @@ public class OnlineTests
     public void LogoutClearsTheStorageAndOpensLogin()
     {
         LogIn();
-        RunFor(1);
         Type("btnLogout");
         RunUntil(() => Engine.activeScene == "Login");
         Assert.False(new LocalStorage().isLogged());
