@@ -135,8 +135,8 @@ public class LocalStorage
 
     public bool getSound()
     {
-        string music = PlayerPrefs.GetString("sound");
-        if (music == null || music == "" || music == "no")
+        string sound = PlayerPrefs.GetString("sound");
+        if (sound == null || sound == "" || sound == "no")
         {
             return false;
         }
@@ -153,8 +153,8 @@ public class LocalStorage
 
     public bool getNetMessage()
     {
-        string music = PlayerPrefs.GetString("net");
-        if (music == null || music == "" || music == "no")
+        string net = PlayerPrefs.GetString("net");
+        if (net == null || net == "" || net == "no")
         {
             return false;
         }
