@@ -72,7 +72,7 @@ public class LobbyManager : MonoBehaviour
         localStorage = new LocalStorage();
         if (localStorage.getNetMessage())
         {
-             GameObject instance = Instantiate(netPopupMessage, dialogHolder);
+             Instantiate(netPopupMessage, dialogHolder);
         }
     }
 
