@@ -4,7 +4,7 @@ using System.Threading;
 
 public class PreventSleep : MonoBehaviour
 {
-    private volatile bool preventSleep = true;
+    private bool preventSleep = true;
     private Thread sleepPreventionThread;
     private readonly ManualResetEvent stopRequested = new ManualResetEvent(false);
 
